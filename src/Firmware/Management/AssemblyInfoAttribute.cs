@@ -1,0 +1,11 @@
+namespace Firmware.Management
+{
+    using System;
+
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}
