@@ -1,4 +1,3 @@
-using WSModule;
 namespace Firmware.Management
 {
     /// <summary>

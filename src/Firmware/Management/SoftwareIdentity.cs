@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using WSModule;
 namespace Firmware.Management
 {
     /// ---

@@ -1,9 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using System.Management.Automation;
-using System.Management.Automation.Runspaces;
 
-using WSMAN_AUTOMATION_V1_LIB;
 namespace Torritix.OpenManage.Essentials.OOBPatch
 {
     public class ExecutionObjects
