@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Torritix.OpenManage.Essentials.OOBPatch;
 using Xunit;
 
@@ -67,6 +69,12 @@ namespace OOBPatch.Tests
         public void Stage_InstallsFromConsoleShareAndKeepsJob()
         {
             WSManBase wsman = standIn.Connect();
+            WSManBase.AddressFound = false;
+            wsman.InstanceString = "DCIM:INSTALLED#RAID.Integrated.1-1";
+            Assert.Equal("", wsman.PrepareCallInstallFromUri(StandIn.Address, "RAID_X.EXE"));
+            Assert.StartsWith("http://", WSManBase.GetLogString());
+            Assert.Empty(wsman.MainJobs);
+
             wsman.CheckPackOnDevice(StandIn.Bios);
 
             string jobId = wsman.PrepareCallInstallFromUri(StandIn.Address, "BIOS_X.EXE");
@@ -143,6 +151,14 @@ namespace OOBPatch.Tests
             Assert.Equal(1, wsman.InstallStatus(jobId));
             Assert.Equal(1, wsman.InstallStatus());
             Assert.Equal(1, wsman.CheckRebootStatus(rebootId));
+
+            string described = "<wsman:DCIM_LifecycleJob xmlns:wsman=\"http://schemas.torritix.com/wbem/wscim/1/cim-schema/2/DCIM_LifecycleJob\">" +
+                "<wsman:InstanceID>JID_6</wsman:InstanceID><wsman:JobStatus>JOB_STATUS_PENDING</wsman:JobStatus><wsman:JobUntilTime />" +
+                "<wsman:Message>\n  <wsman:Description>Reboot required.</wsman:Description>\n</wsman:Message><wsman:MessageID>SYS063</wsman:MessageID></wsman:DCIM_LifecycleJob>";
+            Assert.Equal("Reboot required.", WSManBase.Deserialze<LCJob>(new StringReader(described)).Message);
+            Firmware.Management.LifecycleJob job = (Firmware.Management.LifecycleJob)new XmlSerializer(typeof(Firmware.Management.LifecycleJob)).Deserialize(new StringReader(described));
+            Assert.Equal("Reboot required.", job.Message);
+            Assert.Equal("SYS063", job.MessageID);
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace Firmware.Management
             {
 
                 // The stream of the embedded assembly
-                Stream stream = executingAssembly.GetManifestResourceStream(text);
+                using Stream stream = executingAssembly.GetManifestResourceStream(text);
 
                 // Decode the assembly
                 byte[] array = ResourceDecoder.Decode(97L, stream);

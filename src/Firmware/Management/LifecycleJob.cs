@@ -104,10 +104,11 @@ namespace Firmware.Management
         }
 
         /// <summary>
-        /// In the response, Message wraps a child Description element. Deserializing this string
-        /// property from an element with child content can fail or lose the text.
+        /// In the response, Message may wrap a child Description element, so MessageElement reads
+        /// the element and keeps its text here.
         /// </summary>
         private string message;
+        [XmlIgnore]
         public string Message
         {
             get
@@ -117,6 +118,21 @@ namespace Firmware.Management
             set
             {
                 message = value;
+            }
+        }
+
+        [XmlAnyElement("Message", Namespace = "http://schemas.torritix.com/wbem/wscim/1/cim-schema/2/DCIM_LifecycleJob")]
+        public System.Xml.XmlElement MessageElement
+        {
+            get
+            {
+                System.Xml.XmlElement element = new System.Xml.XmlDocument().CreateElement("Message", "http://schemas.torritix.com/wbem/wscim/1/cim-schema/2/DCIM_LifecycleJob");
+                element.InnerText = message;
+                return element;
+            }
+            set
+            {
+                message = value.InnerText;
             }
         }
 

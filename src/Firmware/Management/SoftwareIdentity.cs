@@ -53,8 +53,8 @@ namespace Firmware.Management
         #region Schema Tags
 
         /// <summary>
-        /// Every property is a plain string bound by its exact name. Elements that do not match a
-        /// property name are skipped, and the property stays null.
+        /// Every property is a plain string bound by its exact name, or by the name its XmlElement
+        /// attribute gives. Elements that do not match are skipped, and the property stays null.
         /// </summary>
         private string buildNumber;
         public string BuildNumber
@@ -71,9 +71,10 @@ namespace Firmware.Management
 
 
         /// <summary>
-        /// Binds only to an element named Classifications, not to ComponentClassification.
+        /// Binds to the element named ComponentClassification.
         /// </summary>
         private string classifications;
+        [XmlElement("ComponentClassification")]
         public string Classifications
         {
             get

@@ -92,6 +92,7 @@ namespace Firmware.Management
             catch (Exception ex)
             {
                 LastError = ex.Message;
+                ConnectionError = ex.Message;
             }
         }
 
@@ -435,7 +436,7 @@ namespace Firmware.Management
                         {
                             localAddress = address.ToString();
                             string targetNet = targetAddress.Substring(0, targetAddress.IndexOf(StringLookup.Get(2400)));
-                            string localNet = localAddress.Substring(0, targetAddress.IndexOf(StringLookup.Get(2400)));
+                            string localNet = localAddress.Substring(0, localAddress.IndexOf(StringLookup.Get(2400)));
                             allAddresses.Add(localAddress);
                             if (localNet == targetNet)
                             {
@@ -450,8 +451,8 @@ namespace Firmware.Management
                     }
                     foreach (string candidate in matchingAddresses)
                     {
-                        string targetOctet = targetAddress.Substring(targetAddress.IndexOf(StringLookup.Get(2400)) + 1, targetAddress.IndexOfAny(StringLookup.Get(2400).ToCharArray(), targetAddress.IndexOf(StringLookup.Get(2400))));
-                        string candidateOctet = candidate.Substring(targetAddress.IndexOf(StringLookup.Get(2400)) + 1, targetAddress.IndexOfAny(StringLookup.Get(2400).ToCharArray(), targetAddress.IndexOf(StringLookup.Get(2400))));
+                        string targetOctet = targetAddress.Split(StringLookup.Get(2400).ToCharArray())[1];
+                        string candidateOctet = candidate.Split(StringLookup.Get(2400).ToCharArray())[1];
                         if (candidateOctet == targetOctet)
                         {
                             selectedAddress = candidate;
@@ -462,7 +463,7 @@ namespace Firmware.Management
 
                     string subnetAddress = FindLocalAddressInSubnet(targetAddress);
                     string targetNetwork = targetAddress.Substring(0, targetAddress.IndexOf(StringLookup.Get(2400)));
-                    string subnetNetwork = subnetAddress.Substring(0, targetAddress.IndexOf(StringLookup.Get(2400)));
+                    string subnetNetwork = subnetAddress.Substring(0, subnetAddress.IndexOf(StringLookup.Get(2400)));
                     if (subnetNetwork == targetNetwork)
                     {
                         selectedAddress = subnetAddress;
@@ -526,6 +527,10 @@ namespace Firmware.Management
 
         private void PollJob(LifecycleJob job, string address, List<string> triedAddresses)
         {
+            if (job == null)
+            {
+                return;
+            }
             LifecycleJob current = job;
             int attempts = 0;
             string currentId = current.InstanceID;
@@ -925,7 +930,7 @@ namespace Firmware.Management
                 foreach (string jobId in JobIds)
                 {
                     result = GetJobStatusCode(jobId);
-                    if (result == 0)
+                    if (result == 0 || result == 3)
                     {
                         return result;
                     }
@@ -1267,17 +1272,18 @@ namespace Firmware.Management
 
             string error;
             IList<string> rtnValues = SelectNodeValues(myXmlDoc, StringLookup.Get(5831), out error);
-            IList<string> faultValues = SelectNodeValues(myXmlDoc, StringLookup.Get(5854), out error);
+            string faultError;
+            IList<string> faultValues = SelectNodeValues(myXmlDoc, StringLookup.Get(5854), out faultError);
 
             if (error.Length > 0)
             {
-                LastError = faultValues[0];
+                LastError = faultValues.Count > 0 ? faultValues[0] : error;
                 return false;
             }
 
             if (rtnValues == null || (rtnValues.Count < 1 || rtnValues.Count > 1))
             {
-                LastError = faultValues[0];
+                LastError = faultValues.Count > 0 ? faultValues[0] : error;
                 return false;
             }
 
@@ -1285,7 +1291,7 @@ namespace Firmware.Management
             {
                 if (rtnValues[0] != StringLookup.Get(5819))
                 {
-                    LastError = faultValues[0];
+                    LastError = faultValues.Count > 0 ? faultValues[0] : error;
                     return false;
                 }
             }

@@ -17,6 +17,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch
             get;
             set;
         }
+        [XmlElement("ComponentClassification")]
         public String Classifications
         {
             get;

@@ -29,10 +29,28 @@ namespace Torritix.OpenManage.Essentials.OOBPatch
             get;
             set;
         }
+        /// <summary>
+        /// Plain text, or the text of a child Description element: MessageElement reads it.
+        /// </summary>
+        [XmlIgnore]
         public String Message
         {
             get;
             set;
+        }
+        [XmlAnyElement("Message", Namespace = "http://schemas.torritix.com/wbem/wscim/1/cim-schema/2/DCIM_LifecycleJob")]
+        public System.Xml.XmlElement MessageElement
+        {
+            get
+            {
+                System.Xml.XmlElement element = new System.Xml.XmlDocument().CreateElement("Message", "http://schemas.torritix.com/wbem/wscim/1/cim-schema/2/DCIM_LifecycleJob");
+                element.InnerText = Message;
+                return element;
+            }
+            set
+            {
+                Message = value.InnerText;
+            }
         }
         public String Name
         {

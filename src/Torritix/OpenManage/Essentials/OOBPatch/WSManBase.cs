@@ -104,7 +104,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                     string.Format("https://{0}/wsman", TargetIP), Flags, connectionOptions);
                 IntializeState = "";
             }
-            catch (Exception ex) { LogString = ex.Message; }
+            catch (Exception ex) { LogString = ex.Message; IntializeState = ex.Message; }
         }
 
         public void EnumerateChecker()
@@ -261,7 +261,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         {
             bool status = false;
             var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddhhmmss");
+            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
             System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
             try
@@ -285,7 +285,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
             bool status = false;
             LogString = "\nSchedule Method enter and executing\n";
             var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddhhmmss");
+            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
             System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
             try
@@ -308,7 +308,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         {
             bool status = false;
             var dtTomorrow = DateTime.Today.AddDays(5);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddhhmmss");
+            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
             System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
             try
@@ -330,7 +330,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         {
             bool status = false;
             var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddhhmmss");
+            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
             System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
             try
@@ -353,7 +353,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         {
             bool status = false;
             var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddhhmmss");
+            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
             System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
             try
@@ -441,7 +441,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                             host = LocalHostHostEntr.ToString();
                             
                             string temp = IdracIP.Substring(0, IdracIP.IndexOf("."));
-                            string temp2 = host.Substring(0, IdracIP.IndexOf("."));
+                            string temp2 = host.Substring(0, host.IndexOf("."));
 
                             allAddresses.Add(host);
                             if (temp2 == temp)
@@ -463,8 +463,8 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
 
                     foreach (string ip in validAddresses)
                     {
-                        string temp3 = IdracIP.Substring(IdracIP.IndexOf(".") + 1, IdracIP.IndexOfAny(".".ToCharArray(), IdracIP.IndexOf(".")));
-                        string temp4 = ip.Substring(IdracIP.IndexOf(".") + 1, IdracIP.IndexOfAny(".".ToCharArray(), IdracIP.IndexOf(".")));
+                        string temp3 = IdracIP.Split('.')[1];
+                        string temp4 = ip.Split('.')[1];
                         if (temp4 == temp3)
                             {
                                 validAddess = ip;
@@ -477,7 +477,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                     string IPFromIP = GetRoutableHostIPAddress(IdracIP);
 
                     string temp5 = IdracIP.Substring(0, IdracIP.IndexOf("."));
-                    string temp6 = IPFromIP.Substring(0, IdracIP.IndexOf("."));
+                    string temp6 = IPFromIP.Substring(0, IPFromIP.IndexOf("."));
                     if (temp6 == temp5)
                     {
                         validAddess = IPFromIP;
@@ -489,10 +489,10 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                     DUPPath = string.Format("http://{0}:{1}/install_packages/Packages/", validAddess, RegisteredPort);
                     DUPPath += PackName;
                     InstallJob = InstallFromUri(DUPPath, InstanceString);
-                    bool inLoop = true;
+                    bool inLoop = InstallJob != null;
                     int inter = 0;
                     LCJob QueryStatus = InstallJob;
-                    string CheckValue = QueryStatus.InstanceID;
+                    string CheckValue = inLoop ? QueryStatus.InstanceID : "";
                     while (inLoop)
                     {
                         System.Threading.Thread.Sleep(60000);
@@ -571,9 +571,9 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                             DUPPath += PackName;
                             InstallJob = InstallFromUri(DUPPath, InstanceString);
                             QueryStatus = InstallJob;
-                            CheckValue = QueryStatus.InstanceID;
+                            CheckValue = InstallJob != null ? QueryStatus.InstanceID : "";
 
-                            inLoop = true;
+                            inLoop = InstallJob != null;
                             inter = 0;
                             while (inLoop)
                             {
@@ -1054,7 +1054,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                 foreach (string JobID in MainJobs)
                 {
                     status = DownloadedJobStatus(JobID);
-                    if (status == 0) return status;
+                    if (status == 0 || status == 3) return status;
                 }
 
             } catch(Exception ex) {LogString = ex.Message; status = 0; }
@@ -1119,14 +1119,14 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
             {
 
                 LCJob MyJob = QueryFWJob(jobID);
-                LogString = LogString + "Status: " + MyJob.JobStatus + "\n";
-                LogString = LogString + "Message: " + MyJob.Message + "\n";
-                LogString = LogString + "MessageID: " + MyJob.MessageID + "\n";
+                LogString = LogString + "Status: " + MyJob?.JobStatus + "\n";
+                LogString = LogString + "Message: " + MyJob?.Message + "\n";
+                LogString = LogString + "MessageID: " + MyJob?.MessageID + "\n";
                 if (MyJob == null)
                 {
-                    LogString = LogString + "Status: " + MyJob.JobStatus + "\n";
-                    LogString = LogString + "Message: " + MyJob.Message + "\n";
-                    LogString = LogString + "MessageID: " + MyJob.MessageID + "\n";
+                    LogString = LogString + "Status: " + MyJob?.JobStatus + "\n";
+                    LogString = LogString + "Message: " + MyJob?.Message + "\n";
+                    LogString = LogString + "MessageID: " + MyJob?.MessageID + "\n";
                     return 0;
                     
                 }
@@ -1398,21 +1398,22 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
 
             string errorMessage;
             System.Collections.Generic.IList<string> nodeValues = ReadKeyValues(document, "ReturnValue", out errorMessage);
-            System.Collections.Generic.IList<string> nodeValues4 = ReadKeyValues(document, "Message", out errorMessage);
+            string messageError;
+            System.Collections.Generic.IList<string> nodeValues4 = ReadKeyValues(document, "Message", out messageError);
             if (errorMessage.Length > 0)
             {
-                LogString = nodeValues4[0];
+                LogString = nodeValues4.Count > 0 ? nodeValues4[0] : errorMessage;
                 return false;
             }
             if ((nodeValues == null) || (nodeValues.Count < 1) || (nodeValues.Count > 1))
             {
 
-                LogString = nodeValues4[0];
+                LogString = nodeValues4.Count > 0 ? nodeValues4[0] : errorMessage;
                 return false;
             }
             if ((nodeValues[0] != "0") && (nodeValues[0] != "4096"))
             {
-                LogString = nodeValues4[0];
+                LogString = nodeValues4.Count > 0 ? nodeValues4[0] : errorMessage;
                 return false;
             }
 
