@@ -260,17 +260,17 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         public bool ScheduleJobs(string JobID, string JobID2)
         {
             bool status = false;
-            var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
+            var untilDate = DateTime.Today.AddDays(2);
+            string UntilTime = untilDate.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
-            System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
+            System.Collections.ArrayList parameters = new System.Collections.ArrayList();
             try
             {
-                parameters1.Add(new[] { "JobArray", JobID });
-                parameters1.Add(new[] { "JobArray", JobID2 });
-                parameters1.Add(new[] { "StartTimeInterval", "TIME_NOW" });
-                parameters1.Add(new[] { "UntilTime", UntilTime });
-                status = InvokeMethod("SetupJobQueue", instanceuri, parameters1);
+                parameters.Add(new[] { "JobArray", JobID });
+                parameters.Add(new[] { "JobArray", JobID2 });
+                parameters.Add(new[] { "StartTimeInterval", "TIME_NOW" });
+                parameters.Add(new[] { "UntilTime", UntilTime });
+                status = InvokeMethod("SetupJobQueue", instanceuri, parameters);
             }
             catch (Exception ex)
             {
@@ -284,21 +284,21 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         {
             bool status = false;
             LogString = "\nSchedule Method enter and executing\n";
-            var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
+            var untilDate = DateTime.Today.AddDays(2);
+            string UntilTime = untilDate.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
-            System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
+            System.Collections.ArrayList parameters = new System.Collections.ArrayList();
             try
             {
                 foreach(string JID in MainJobs)
                 {
-                    parameters1.Add(new[] { "JobArray", JID });
+                    parameters.Add(new[] { "JobArray", JID });
                 }
 
-                parameters1.Add(new[] { "JobArray", RebootJobID });
-                parameters1.Add(new[] { "StartTimeInterval", "TIME_NOW" });
-                parameters1.Add(new[] { "UntilTime", UntilTime });
-                status = InvokeMethod("SetupJobQueue", instanceuri, parameters1);
+                parameters.Add(new[] { "JobArray", RebootJobID });
+                parameters.Add(new[] { "StartTimeInterval", "TIME_NOW" });
+                parameters.Add(new[] { "UntilTime", UntilTime });
+                status = InvokeMethod("SetupJobQueue", instanceuri, parameters);
                 LogString += "List of Jobs Given to the iDRAC\n";
             }
             catch (Exception ex) {LogString += ex.Message;  return false; }
@@ -307,20 +307,20 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         public bool StageAll()
         {
             bool status = false;
-            var dtTomorrow = DateTime.Today.AddDays(5);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
+            var untilDate = DateTime.Today.AddDays(5);
+            string UntilTime = untilDate.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
-            System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
+            System.Collections.ArrayList parameters = new System.Collections.ArrayList();
             try
             {
                 foreach (string JID in MainJobs)
                 {
-                    parameters1.Add(new[] { "JobArray", JID });
+                    parameters.Add(new[] { "JobArray", JID });
                 }
 
-                parameters1.Add(new[] { "StartTimeInterval", "TIME_NOW" });
-                parameters1.Add(new[] { "UntilTime", UntilTime });
-                status = InvokeMethod("SetupJobQueue", instanceuri, parameters1);
+                parameters.Add(new[] { "StartTimeInterval", "TIME_NOW" });
+                parameters.Add(new[] { "UntilTime", UntilTime });
+                status = InvokeMethod("SetupJobQueue", instanceuri, parameters);
             }
             catch (Exception ex) { LogString = ex.Message; return false; }
             return status;
@@ -329,21 +329,21 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         public bool ScheduleJobsList(List<string> JobIDs,string RebootJobID)
         {
             bool status = false;
-            var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
+            var untilDate = DateTime.Today.AddDays(2);
+            string UntilTime = untilDate.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
-            System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
+            System.Collections.ArrayList parameters = new System.Collections.ArrayList();
             try
             {
                 foreach (string JID in JobIDs)
                 {
-                    parameters1.Add(new[] { "JobArray", JID });
+                    parameters.Add(new[] { "JobArray", JID });
                 }
 
-                parameters1.Add(new[] { "JobArray", RebootJobID });
-                parameters1.Add(new[] { "StartTimeInterval", "TIME_NOW" });
-                parameters1.Add(new[] { "UntilTime", UntilTime });
-                status = InvokeMethod("SetupJobQueue", instanceuri, parameters1);
+                parameters.Add(new[] { "JobArray", RebootJobID });
+                parameters.Add(new[] { "StartTimeInterval", "TIME_NOW" });
+                parameters.Add(new[] { "UntilTime", UntilTime });
+                status = InvokeMethod("SetupJobQueue", instanceuri, parameters);
             }
             catch (Exception ex) { LogString = ex.Message; return false; }
             return status;
@@ -352,16 +352,16 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
         public bool ScheduleJobs(string JobID)
         {
             bool status = false;
-            var dtTomorrow = DateTime.Today.AddDays(2);
-            string UntilTime = dtTomorrow.ToString("yyyyMMddHHmmss");
+            var untilDate = DateTime.Today.AddDays(2);
+            string UntilTime = untilDate.ToString("yyyyMMddHHmmss");
             string instanceuri = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/DCIM_JobService";
-            System.Collections.ArrayList parameters1 = new System.Collections.ArrayList();
+            System.Collections.ArrayList parameters = new System.Collections.ArrayList();
             try
             {
-                parameters1.Add(new[] { "JobArray", JobID });
-                parameters1.Add(new[] { "StartTimeInterval", "TIME_NOW" });
-                parameters1.Add(new[] { "UntilTime", UntilTime });
-                status = InvokeMethod("SetupJobQueue", instanceuri, parameters1);
+                parameters.Add(new[] { "JobArray", JobID });
+                parameters.Add(new[] { "StartTimeInterval", "TIME_NOW" });
+                parameters.Add(new[] { "UntilTime", UntilTime });
+                status = InvokeMethod("SetupJobQueue", instanceuri, parameters);
             }
             catch (Exception ex)
             {
@@ -420,9 +420,9 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
             try
             {
 
-                var LocalHostHostEntry = System.Net.Dns.GetHostAddresses(System.Environment.MachineName);
+                var localAddresses = System.Net.Dns.GetHostAddresses(System.Environment.MachineName);
                 string host = string.Empty;
-                string validAddess = string.Empty;
+                string validAddress = string.Empty;
                 List<string> validAddresses = new List<string>();
                 List<string> allAddresses = new List<string>();
                 string forceIP = string.Empty;
@@ -430,24 +430,24 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
 
                 if (!AddressFound)
                 {
-                        foreach (var LocalHostHostEntr  in LocalHostHostEntry)
+                        foreach (var localAddress in localAddresses)
                     {
                         
                     
-                    if(!System.Net.IPAddress.IsLoopback(LocalHostHostEntr))
+                    if(!System.Net.IPAddress.IsLoopback(localAddress))
                     {
-                        if (LocalHostHostEntr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                        if (localAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                         {
-                            host = LocalHostHostEntr.ToString();
+                            host = localAddress.ToString();
                             
-                            string temp = IdracIP.Substring(0, IdracIP.IndexOf("."));
-                            string temp2 = host.Substring(0, host.IndexOf("."));
+                            string idracNet = IdracIP.Substring(0, IdracIP.IndexOf("."));
+                            string hostNet = host.Substring(0, host.IndexOf("."));
 
                             allAddresses.Add(host);
-                            if (temp2 == temp)
+                            if (hostNet == idracNet)
                             {
                                 validAddresses.Add(host);
-                                validAddess = host;
+                                validAddress = host;
                             }
                         }
                         
@@ -456,41 +456,41 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
 
                     }
 
-                    if (validAddess == string.Empty)
+                    if (validAddress == string.Empty)
                     {
-                        validAddess = host;
+                        validAddress = host;
                     }
 
                     foreach (string ip in validAddresses)
                     {
-                        string temp3 = IdracIP.Split('.')[1];
-                        string temp4 = ip.Split('.')[1];
-                        if (temp4 == temp3)
+                        string idracOctet = IdracIP.Split('.')[1];
+                        string ipOctet = ip.Split('.')[1];
+                        if (ipOctet == idracOctet)
                             {
-                                validAddess = ip;
+                                validAddress = ip;
                                 break;
                             }
                     }
 
-                    forceIP = validAddess;
+                    forceIP = validAddress;
 
                     string IPFromIP = GetRoutableHostIPAddress(IdracIP);
 
-                    string temp5 = IdracIP.Substring(0, IdracIP.IndexOf("."));
-                    string temp6 = IPFromIP.Substring(0, IPFromIP.IndexOf("."));
-                    if (temp6 == temp5)
+                    string idracNetwork = IdracIP.Substring(0, IdracIP.IndexOf("."));
+                    string routableNetwork = IPFromIP.Substring(0, IPFromIP.IndexOf("."));
+                    if (routableNetwork == idracNetwork)
                     {
-                        validAddess = IPFromIP;
+                        validAddress = IPFromIP;
                     }
                     
                     
                     
 
-                    DUPPath = string.Format("http://{0}:{1}/install_packages/Packages/", validAddess, RegisteredPort);
+                    DUPPath = string.Format("http://{0}:{1}/install_packages/Packages/", validAddress, RegisteredPort);
                     DUPPath += PackName;
                     InstallJob = InstallFromUri(DUPPath, InstanceString);
                     bool inLoop = InstallJob != null;
-                    int inter = 0;
+                    int polls = 0;
                     LCJob QueryStatus = InstallJob;
                     string CheckValue = inLoop ? QueryStatus.InstanceID : "";
                     while (inLoop)
@@ -504,11 +504,11 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                         {
                             QueryStatus = QueryFWJob(QueryStatus.InstanceID);
                         }
-                        inter = inter + 1;
+                        polls = polls + 1;
 
                         if (object.ReferenceEquals(null, QueryStatus))
                         {
-                            if (inter >= 50)
+                            if (polls >= 50)
                             {
                             throw new Exception("Unable to determine instance ID");
                             }
@@ -516,44 +516,44 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                         else
                         {
                             CheckValue = QueryStatus.InstanceID;
-                            if (inter > 50)
+                            if (polls > 50)
                             {
                                 AddressFound = false;
-                                WSManBase.ValidServerAddress = validAddess;
+                                WSManBase.ValidServerAddress = validAddress;
                                 DeleteFWUpdateJob(QueryStatus.InstanceID);
                                 System.Threading.Thread.Sleep(1000);
-                                allAddresses.Remove(validAddess);
+                                allAddresses.Remove(validAddress);
                                 inLoop = false;
                                 break;
                             }
                             if (QueryStatus.MessageID == "RED006")
                             {
                                 AddressFound = false;
-                                WSManBase.ValidServerAddress = validAddess;
+                                WSManBase.ValidServerAddress = validAddress;
                                 DeleteFWUpdateJob(QueryStatus.InstanceID);
                                 System.Threading.Thread.Sleep(1000);
-                                allAddresses.Remove(validAddess);
+                                allAddresses.Remove(validAddress);
                                 inLoop = false;
                                 break;
                             }
                             if (QueryStatus.JobStatus.ToLower().Contains("completed"))
                             {
                                 AddressFound = true;
-                                WSManBase.ValidServerAddress = validAddess;
+                                WSManBase.ValidServerAddress = validAddress;
                                 inLoop = false;
                                 break;
                             }
                             if (QueryStatus.JobStatus.ToLower() == "downloaded")
                             {
                                 AddressFound = true;
-                                WSManBase.ValidServerAddress = validAddess;
+                                WSManBase.ValidServerAddress = validAddress;
                                 inLoop = false;
                                 break;
                             }
                             if (QueryStatus.JobStatus.ToLower() == "failed" && QueryStatus.MessageID != "RED006")
                             {
                                 AddressFound = true;
-                                WSManBase.ValidServerAddress = validAddess;
+                                WSManBase.ValidServerAddress = validAddress;
                                 inLoop = false;
                                 break;
                             }
@@ -564,17 +564,17 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                     if (!AddressFound)
                         
                     {
-                        foreach (string IpAddresses in allAddresses)
+                        foreach (string ipAddress in allAddresses)
                         {
-                            validAddess = IpAddresses;
-                            DUPPath = string.Format("http://{0}:{1}/install_packages/Packages/", validAddess, RegisteredPort);
+                            validAddress = ipAddress;
+                            DUPPath = string.Format("http://{0}:{1}/install_packages/Packages/", validAddress, RegisteredPort);
                             DUPPath += PackName;
                             InstallJob = InstallFromUri(DUPPath, InstanceString);
                             QueryStatus = InstallJob;
                             CheckValue = InstallJob != null ? QueryStatus.InstanceID : "";
 
                             inLoop = InstallJob != null;
-                            inter = 0;
+                            polls = 0;
                             while (inLoop)
                             {
                                 System.Threading.Thread.Sleep(60000);
@@ -587,11 +587,11 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                                     QueryStatus = QueryFWJob(QueryStatus.InstanceID);
                                 }
 
-                                inter = inter + 1;
+                                polls = polls + 1;
 
                                 if (object.ReferenceEquals(null, QueryStatus))
                                 {
-                                    if (inter >= 50 )
+                                    if (polls >= 50 )
                                     {
                                 throw new Exception("Unable to determine instance ID");
                                     }
@@ -600,11 +600,11 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                                 {
                                     CheckValue = QueryStatus.InstanceID;
                             
-                                    if (inter > 50)
+                                    if (polls > 50)
                                     {
                                 
                                         AddressFound = false;
-                                        WSManBase.ValidServerAddress = validAddess;
+                                        WSManBase.ValidServerAddress = validAddress;
                                         DeleteFWUpdateJob(QueryStatus.InstanceID);
                                         System.Threading.Thread.Sleep(1000);
                                         inLoop = false;
@@ -614,7 +614,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                                     if (QueryStatus.MessageID == "RED006")
                                     {
                                         AddressFound = false;
-                                        WSManBase.ValidServerAddress = validAddess;
+                                        WSManBase.ValidServerAddress = validAddress;
 
                                         DeleteFWUpdateJob(QueryStatus.InstanceID);
                                         System.Threading.Thread.Sleep(1000);
@@ -625,14 +625,14 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                                     if (QueryStatus.JobStatus.ToLower().Contains("completed"))
                                     {
                                         AddressFound = true;
-                                        WSManBase.ValidServerAddress = validAddess;
+                                        WSManBase.ValidServerAddress = validAddress;
                                         inLoop = false;
                                         break;
                                     }
                                     if (QueryStatus.JobStatus.ToLower() == "downloaded")
                                     {
                                         AddressFound = true;
-                                        WSManBase.ValidServerAddress = validAddess;
+                                        WSManBase.ValidServerAddress = validAddress;
                                         inLoop = false;
                                         break;
                                     }
@@ -640,7 +640,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                                     if (QueryStatus.JobStatus.ToLower() == "failed" && QueryStatus.MessageID != "RED006")
                                     {
                                         AddressFound = true;
-                                        WSManBase.ValidServerAddress = validAddess;
+                                        WSManBase.ValidServerAddress = validAddress;
                                         inLoop = false;
                                         break;
                                     }
@@ -656,8 +656,8 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
 
                         if (!AddressFound)
                         {
-                            validAddess = forceIP;
-                            DUPPath = string.Format("http://{0}:{1}/install_packages/Packages/", validAddess, RegisteredPort);
+                            validAddress = forceIP;
+                            DUPPath = string.Format("http://{0}:{1}/install_packages/Packages/", validAddress, RegisteredPort);
                             DUPPath += PackName;
                             InstallJob = InstallFromUri(DUPPath, InstanceString);
                         }
@@ -1043,7 +1043,7 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
                     status= 0;
                 }
             }
-            catch { status = 0; status = 0; return status; }
+            catch { status = 0; return status; }
             return status;         
         }
 
@@ -1153,9 +1153,9 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
             bool status = false;
             status = DeleteFWUpdateJob(RebootJobID);
             System.Threading.Thread.Sleep(500);
-            foreach (string JobIDr in MainJobs)
+            foreach (string JobID in MainJobs)
             {
-                status = DeleteFWUpdateJob(JobIDr);
+                status = DeleteFWUpdateJob(JobID);
                 System.Threading.Thread.Sleep(1000);
                 
             }
@@ -1399,21 +1399,21 @@ namespace Torritix.OpenManage.Essentials.OOBPatch {
             string errorMessage;
             System.Collections.Generic.IList<string> nodeValues = ReadKeyValues(document, "ReturnValue", out errorMessage);
             string messageError;
-            System.Collections.Generic.IList<string> nodeValues4 = ReadKeyValues(document, "Message", out messageError);
+            System.Collections.Generic.IList<string> messageValues = ReadKeyValues(document, "Message", out messageError);
             if (errorMessage.Length > 0)
             {
-                LogString = nodeValues4.Count > 0 ? nodeValues4[0] : errorMessage;
+                LogString = messageValues.Count > 0 ? messageValues[0] : errorMessage;
                 return false;
             }
             if ((nodeValues == null) || (nodeValues.Count < 1) || (nodeValues.Count > 1))
             {
 
-                LogString = nodeValues4.Count > 0 ? nodeValues4[0] : errorMessage;
+                LogString = messageValues.Count > 0 ? messageValues[0] : errorMessage;
                 return false;
             }
             if ((nodeValues[0] != "0") && (nodeValues[0] != "4096"))
             {
-                LogString = nodeValues4.Count > 0 ? nodeValues4[0] : errorMessage;
+                LogString = messageValues.Count > 0 ? messageValues[0] : errorMessage;
                 return false;
             }
 
