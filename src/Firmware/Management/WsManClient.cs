@@ -86,7 +86,7 @@ namespace Firmware.Management
                 connectionOptions.Password = password;
                 int flags = ((IWSManEx3)WsMan).SessionFlagCredUsernamePassword() | ((IWSManEx3)WsMan).SessionFlagSkipCACheck() | ((IWSManEx3)WsMan).SessionFlagSkipCNCheck() | ((IWSManEx3)WsMan).SessionFlagUTF8();
                 flags = flags | ((IWSManEx3)WsMan).SessionFlagUseBasic();
-                Session = (IWSManSession)((IWSManEx3)WsMan).CreateSession(string.Format(StringLookup.Get(308), url), flags, (object)connectionOptions);
+                Session = (IWSManSession)((IWSManEx3)WsMan).CreateSession(string.Format(StringLookup.Get(308), url), flags, connectionOptions);
                 ConnectionError = "";
             }
             catch (Exception ex)
@@ -236,7 +236,7 @@ namespace Firmware.Management
                 bool found = TryGetEnumerationResult(serviceUri, out namespaceUri, out selectorUri, out error);
                 if (found && !string.IsNullOrEmpty(namespaceUri) && !string.IsNullOrEmpty(selectorUri) && string.IsNullOrEmpty(error))
                 {
-                    string request = BuildRequestXml(methodName, namespaceUri, (IDictionary)parameters);
+                    string request = BuildRequestXml(methodName, namespaceUri, parameters);
                     job = CreateJobResource(methodName, selectorUri, request);
                     return job;
                 }
